@@ -1,5 +1,4 @@
 using KryptonWeb.Shared.Models.Darkorbit;
-using KryptonWeb.Shared.Models.Socket;
 using System;
 using System.IO;
 using System.Threading.Tasks;

@@ -1,0 +1,6 @@
+namespace KryptonWeb.Shared.Models;
+
+public class AcceptTosRequest
+{
+    public bool Accept { get; set; }
+}

@@ -1,0 +1,7 @@
+namespace KryptonWeb.Shared.Models;
+
+public class LoginRequest
+{
+    public string Username { get; set; }
+    public string Password { get; set; }
+}

@@ -1,0 +1,5 @@
+namespace KryptonWeb.Shared.Services;
+
+public class EncryptService
+{
+}
