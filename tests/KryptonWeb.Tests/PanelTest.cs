@@ -4,12 +4,14 @@ using Bunit;
 using CurrieTechnologies.Razor.SweetAlert2;
 using KryptonWeb.Client.Modules;
 using KryptonWeb.Client.Services;
+using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
 using Solutaris.InfoWARE.ProtectedBrowserStorage.Services;
+using Xunit;
 
 namespace KryptonWeb.Tests;
 
@@ -17,7 +19,7 @@ namespace KryptonWeb.Tests;
 /// Renders the client's pages with the services that Program registers, against the server
 /// stand-in with its sample users, started on a free loopback port for each test.
 /// </summary>
-public abstract class PanelTest : BunitContext
+public abstract class PanelTest : BunitContext, IAsyncLifetime
 {
     private readonly WebApplicationFactory<Program> _server = new WebApplicationFactory<Program>();
 
@@ -42,7 +44,7 @@ public abstract class PanelTest : BunitContext
 
     protected UserAuthenticationProvider Provider => (UserAuthenticationProvider)Services.GetRequiredService<AuthenticationStateProvider>();
 
-    protected string Uri => Services.GetRequiredService<Microsoft.AspNetCore.Components.NavigationManager>().Uri;
+    protected NavigationManager Navigation => Services.GetRequiredService<NavigationManager>();
 
     /// <summary>
     /// Signs in through the server's api as the sign-in page does and keeps the token.
@@ -64,10 +66,32 @@ public abstract class PanelTest : BunitContext
     /// </summary>
     protected List<string> Drawings(string name) => JSInterop.Invocations["DrawOnBigCanvas"].Where(i => (string?)i.Arguments[0] == name).Select(i => (string)i.Arguments[1]!).ToList();
 
-    protected override void Dispose(bool disposing)
+    /// <summary>
+    /// Waits for what the page does after its last render, such as drawing, which bunit's waits
+    /// do not see.
+    /// </summary>
+    protected static void Eventually(Func<bool> condition)
     {
-        base.Dispose(disposing);
-        _server.Dispose();
+        Assert.True(SpinWait.SpinUntil(() =>
+        {
+            try
+            {
+                return condition();
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }, TimeSpan.FromSeconds(10)));
+    }
+
+    public Task InitializeAsync() => Task.CompletedTask;
+
+    // WebSocketService is disposed asynchronously only.
+    async Task IAsyncLifetime.DisposeAsync()
+    {
+        await DisposeAsync();
+        await _server.DisposeAsync();
     }
 
     protected class MemoryStorage : IIWSessionStorageService
