@@ -12,6 +12,7 @@ public class PageTests : PanelTest
     [Fact]
     public async Task SignInShowsARefusalThenGoesOnToTheTerms()
     {
+        Assert.False((await Provider.GetAuthenticationStateAsync()).User.Identity!.IsAuthenticated);
         var page = Render<Login>();
         page.Find("#username").Change("demo");
         page.Find("#password").Change("wrong");
