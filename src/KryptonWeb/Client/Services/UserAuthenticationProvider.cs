@@ -46,10 +46,8 @@ public class UserAuthenticationProvider : AuthenticationStateProvider
         var claims = ReadClaims(_token);
         AcceptedTos = bool.TryParse(claims.FirstOrDefault(c => c.Type == "AcceptedTos")?.Value, out var accepted) && accepted;
 
-        if (!_webSocketService.IsConnected())
-        {
-            _ = _webSocketService.ConnectAsync(_token);
-        }
+        // Does nothing while the socket is open or opening.
+        _ = _webSocketService.ConnectAsync(_token);
 
         return new AuthenticationState(new ClaimsPrincipal(new ClaimsIdentity(claims, "jwt", "name", "role")));
     }
