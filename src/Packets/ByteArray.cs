@@ -48,12 +48,12 @@ public class ByteArray : IDisposable
 
     public void WriteLong(long num)
     {
-        this.Write(BitConverter.GetBytes(num));
+        this.Write(BitConverter.GetBytes(num), true);
     }
 
     public void WriteUlong(ulong num)
     {
-        this.Write(BitConverter.GetBytes(num));
+        this.Write(BitConverter.GetBytes(num), true);
     }
 
     public void WriteFloat(float num)

@@ -79,8 +79,7 @@ public class ByteParserKrypton
 
     public double ReadFloat()
     {
-        var bytes = new byte[] { (byte)this.Read(), (byte)this.Read(), (byte)this.Read(), (byte)this.Read() };
-        return BitConverter.ToSingle(bytes, 0);
+        return BitConverter.Int32BitsToSingle(this.ReadInt());
     }
 
     public string ReadUTF()

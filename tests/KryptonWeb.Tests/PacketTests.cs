@@ -109,5 +109,15 @@ public class PacketTests
 
         krypton = new ByteParserKrypton([0x07, 0xD1, 0x01], true);
         Assert.Equal((2001, 0, true), (krypton.Length, krypton.ID, krypton.ReadBoolean()));
+
+        // Longs and floats go out big-endian and both parsers read them back.
+        var numbers = new ByteArray(1);
+        numbers.WriteLong(-2);
+        numbers.WriteUlong(3);
+        numbers.WriteFloat(2.5f);
+        parser = new ByteParser(numbers.ToByteArray(), 0);
+        Assert.Equal((-2L, 3L, 2.5), (parser.ReadLong(), parser.ReadLong(), parser.ReadFloat()));
+        krypton = new ByteParserKrypton(numbers.ToByteArray(), 0);
+        Assert.Equal((-2L, 3L, 2.5), (krypton.ReadLong(), krypton.ReadLong(), krypton.ReadFloat()));
     }
 }

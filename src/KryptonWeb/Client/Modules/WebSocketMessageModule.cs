@@ -93,7 +93,7 @@ public class WebSocketMessageModule
                     }
                     
                     // A failure leaves Blocked unchanged.
-                    MessageModule.HandleMessage("Failed to Start Bot! If problem persist please contact us!", MessageModule.TypeOfMessage.Error);
+                    MessageModule.HandleMessage($"Failed to {(sessionResponse.Start ? "Start" : "Stop")} Bot! If problem persist please contact us!", MessageModule.TypeOfMessage.Error);
                     break;
 
                 case BotStatusResponse state:

@@ -291,8 +291,7 @@ public class Minimap : ComponentBase, IDisposable
             {
                 MinimapModules = new MinimapModules(this, Swal, JSRuntime, provider.GetWebSocketService(), NavigationManager);
                 // Not awaited, so initialization finishes while this loop keeps running until
-                // Dispose sets Disposing. An exception thrown after the loop's first await ends up
-                // in the returned task, not in this catch.
+                // Dispose sets Disposing. The loop catches its own failures after its first await.
                 RequestData();
             }
             catch (Exception e)
@@ -315,31 +314,40 @@ public class Minimap : ComponentBase, IDisposable
         {
             await Task.Delay(60);
 
-            if (UserAuthenticationProvider is not null
-                && MinimapModules is not null
-                && Connected
-                && !string.IsNullOrEmpty(Username))
+            // A failed send is written to the console and the next tick tries again, so the
+            // minimap keeps updating.
+            try
             {
-                // LastUpdate starts at DateTime.MinValue, so the first pass always asks for the
-                // account names. After that the names are re-requested every 5 seconds, and
-                // whenever the list is empty.
-                if (MinimapModules.AccountsNames.Count <= 0 ||
-                    LastUpdate.AddSeconds(5) < DateTime.UtcNow)
+                if (UserAuthenticationProvider is not null
+                    && MinimapModules is not null
+                    && Connected
+                    && !string.IsNullOrEmpty(Username))
                 {
-                    await UserAuthenticationProvider.GetWebSocketService().SendAsync(new RequestAccountsName());
-                    LastUpdate = DateTime.UtcNow;
-                }
-                else
-                {
-
-                    // Between name refreshes, a status request goes out for the selected account
-                    // on every 60 ms tick. If the account is no longer in the list, the page
-                    // returns to the sessions page.
-                    if (MinimapModules.AccountsNames.Contains(Username))
-                        await UserAuthenticationProvider.GetWebSocketService().SendAsync(new RequestAccountStatus(Username));
+                    // LastUpdate starts at DateTime.MinValue, so the first pass always asks for the
+                    // account names. After that the names are re-requested every 5 seconds, and
+                    // whenever the list is empty.
+                    if (MinimapModules.AccountsNames.Count <= 0 ||
+                        LastUpdate.AddSeconds(5) < DateTime.UtcNow)
+                    {
+                        await UserAuthenticationProvider.GetWebSocketService().SendAsync(new RequestAccountsName());
+                        LastUpdate = DateTime.UtcNow;
+                    }
                     else
-                        NavigationManager.NavigateTo("/BotSessions", false, false);
+                    {
+
+                        // Between name refreshes, a status request goes out for the selected account
+                        // on every 60 ms tick. If the account is no longer in the list, the page
+                        // returns to the sessions page.
+                        if (MinimapModules.AccountsNames.Contains(Username))
+                            await UserAuthenticationProvider.GetWebSocketService().SendAsync(new RequestAccountStatus(Username));
+                        else
+                            NavigationManager.NavigateTo("/BotSessions", false, false);
+                    }
                 }
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e);
             }
         }
     }
