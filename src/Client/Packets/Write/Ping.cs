@@ -15,8 +15,8 @@ public class Ping : IPacket
     {
         var b = new ByteArray(false);
 
-        // The literal matches ID; 2001 goes out big-endian as 07 D1.
-        b.WriteShort(2001);
+        // 2001 goes out big-endian as 07 D1.
+        b.WriteShort(ID);
 
         return b.ToByteArray();
     }
