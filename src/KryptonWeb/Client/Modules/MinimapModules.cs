@@ -105,7 +105,7 @@ public class MinimapModules
                 
                 // Map size is written onto the account before serializing, so the canvas gets the
                 // scale together with the position.
-                Point mapSize = GetSize(userStatus!.MapName);
+                Point mapSize = GetSize(userStatus.MapName);
                 userStatus.MapX = mapSize.X;
                 userStatus.MapY = mapSize.Y;
                 
@@ -154,8 +154,6 @@ public class MinimapModules
     /// </summary>
     public async Task FireCritical(string error)
     {
-        int time = 3000;
-        
         _ = await _swal!.Mixin(new SweetAlertOptions
         {
             Text = error,
@@ -163,7 +161,7 @@ public class MinimapModules
             Position = SweetAlertPosition.TopEnd,
             ShowConfirmButton = false,
             TimerProgressBar = true,
-            Timer = time,
+            Timer = 3000,
             Toast = true
         }).FireAsync();
     }

@@ -120,7 +120,7 @@ public class WebSocketMessageModule
                     
                     // The state name goes into the text as is, e.g. "Account was Paused
                     // successfully".
-                    MessageModule.HandleMessage($"Account was {state.State.ToString()} successfully", MessageModule.TypeOfMessage.Success);
+                    MessageModule.HandleMessage($"Account was {state.State} successfully", MessageModule.TypeOfMessage.Success);
                     break;
                 
                 case ActionResponse action:
