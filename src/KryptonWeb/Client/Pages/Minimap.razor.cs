@@ -113,18 +113,18 @@ public class Minimap : ComponentBase, IDisposable
     }
 </style>";
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenComponent<PageTitle>(0);
-        __builder.AddAttribute(1, "ChildContent", (RenderFragment)((__builder2) =>
+        builder.OpenComponent<PageTitle>(0);
+        builder.AddAttribute(1, "ChildContent", (RenderFragment)(title =>
         {
-            __builder2.AddContent(2, "Krypton");
+            title.AddContent(2, "Krypton");
         }));
-        __builder.CloseComponent();
-        __builder.AddMarkupContent(3, "\r\n\r\n");
+        builder.CloseComponent();
+        builder.AddMarkupContent(3, "\r\n\r\n");
         // Normalizes line endings to CRLF. CRLF is first folded to LF so it is not doubled. For
         // example, "a\r\nb\nc" becomes "a\r\nb\r\nc".
-        __builder.AddMarkupContent(4, PageStyle.Replace("\r\n", "\n").Replace("\n", "\r\n"));
+        builder.AddMarkupContent(4, PageStyle.Replace("\r\n", "\n").Replace("\n", "\r\n"));
         if (MinimapModules != null && !string.IsNullOrEmpty(Username))
         {
             var acc = MinimapModules.Account;
@@ -136,100 +136,100 @@ public class Minimap : ComponentBase, IDisposable
             // The canvas id is the account's username. The wrapper gets a "map" prefix so the two
             // ids never collide.
             var map = "map" + acc.UserData.Username;
-            __builder.OpenElement(5, "div");
-            __builder.AddAttribute(6, "class", "container mt-4");
-            __builder.AddAttribute(7, "b-06dw5t2hye");
-            __builder.OpenElement(8, "ul");
-            __builder.AddAttribute(9, "class", "nav nav-tabs mb-3");
-            __builder.AddAttribute(10, "id", "pills-tab");
-            __builder.AddAttribute(11, "role", "tablist");
-            __builder.AddAttribute(12, "b-06dw5t2hye");
+            builder.OpenElement(5, "div");
+            builder.AddAttribute(6, "class", "container mt-4");
+            builder.AddAttribute(7, "b-06dw5t2hye");
+            builder.OpenElement(8, "ul");
+            builder.AddAttribute(9, "class", "nav nav-tabs mb-3");
+            builder.AddAttribute(10, "id", "pills-tab");
+            builder.AddAttribute(11, "role", "tablist");
+            builder.AddAttribute(12, "b-06dw5t2hye");
             foreach (var selectedAcc in MinimapModules.AccountsNames)
             {
-                __builder.OpenElement(13, "li");
-                __builder.AddAttribute(14, "class", "nav-item krypton-tabs");
-                __builder.AddAttribute(15, "role", "presentation");
-                __builder.AddAttribute(16, "b-06dw5t2hye");
-                __builder.OpenElement(17, "a");
-                __builder.AddAttribute(18, "class", "nav-link " + (selectedAcc == Username ? "active" : ""));
-                __builder.AddAttribute(19, "id", "tab-" + (selectedAcc) + "-header");
-                __builder.AddAttribute(20, "data-bs-toggle", "pill");
+                builder.OpenElement(13, "li");
+                builder.AddAttribute(14, "class", "nav-item krypton-tabs");
+                builder.AddAttribute(15, "role", "presentation");
+                builder.AddAttribute(16, "b-06dw5t2hye");
+                builder.OpenElement(17, "a");
+                builder.AddAttribute(18, "class", "nav-link " + (selectedAcc == Username ? "active" : ""));
+                builder.AddAttribute(19, "id", "tab-" + selectedAcc + "-header");
+                builder.AddAttribute(20, "data-bs-toggle", "pill");
                 // Each foreach iteration has its own selectedAcc, so every tab selects its own
                 // account.
-                __builder.AddAttribute(21, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => SelectTab(selectedAcc)));
-                __builder.AddAttribute(22, "href", "#content-" + (selectedAcc) + "-header");
-                __builder.AddAttribute(23, "role", "tab");
-                __builder.AddAttribute(24, "aria-controls", "content-" + (selectedAcc) + "-header");
-                __builder.AddAttribute(25, "aria-selected", (selectedAcc == Username ? "true" : "false"));
-                __builder.AddAttribute(26, "b-06dw5t2hye");
-                __builder.AddContent(27, selectedAcc);
-                __builder.CloseElement();
-                __builder.CloseElement();
+                builder.AddAttribute(21, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => SelectTab(selectedAcc)));
+                builder.AddAttribute(22, "href", "#content-" + selectedAcc + "-header");
+                builder.AddAttribute(23, "role", "tab");
+                builder.AddAttribute(24, "aria-controls", "content-" + selectedAcc + "-header");
+                builder.AddAttribute(25, "aria-selected", selectedAcc == Username ? "true" : "false");
+                builder.AddAttribute(26, "b-06dw5t2hye");
+                builder.AddContent(27, selectedAcc);
+                builder.CloseElement();
+                builder.CloseElement();
             }
-            __builder.CloseElement();
-            __builder.AddMarkupContent(28, "\r\n\r\n    ");
-            __builder.OpenElement(29, "div");
-            __builder.AddAttribute(30, "class", "tab-content");
-            __builder.AddAttribute(31, "id", "pills-tabContent");
-            __builder.AddAttribute(32, "b-06dw5t2hye");
-            __builder.OpenElement(33, "div");
-            __builder.AddAttribute(34, "class", "tab-pane fade show active");
-            __builder.AddAttribute(35, "id", "content-" + (acc) + "-header");
-            __builder.AddAttribute(36, "role", "tabpanel");
-            __builder.AddAttribute(37, "aria-labelledby", "tab-" + (acc) + "-header");
-            __builder.AddAttribute(38, "b-06dw5t2hye");
-            __builder.OpenElement(39, "div");
-            __builder.AddAttribute(40, "class", "tab-content");
-            __builder.AddAttribute(41, "b-06dw5t2hye");
-            __builder.OpenElement(42, "div");
-            __builder.AddAttribute(43, "class", "tab-panel fade show active");
-            __builder.AddAttribute(44, "id", "canvas-" + (acc) + "-header");
-            __builder.AddAttribute(45, "role", "tabpanel");
-            __builder.AddAttribute(46, "aria-labelledby", "canvas-tab-" + (acc) + "-header");
-            __builder.AddAttribute(47, "b-06dw5t2hye");
-            __builder.OpenElement(48, "div");
-            __builder.AddAttribute(49, "class", "row");
-            __builder.AddAttribute(50, "b-06dw5t2hye");
+            builder.CloseElement();
+            builder.AddMarkupContent(28, "\r\n\r\n    ");
+            builder.OpenElement(29, "div");
+            builder.AddAttribute(30, "class", "tab-content");
+            builder.AddAttribute(31, "id", "pills-tabContent");
+            builder.AddAttribute(32, "b-06dw5t2hye");
+            builder.OpenElement(33, "div");
+            builder.AddAttribute(34, "class", "tab-pane fade show active");
+            builder.AddAttribute(35, "id", "content-" + acc + "-header");
+            builder.AddAttribute(36, "role", "tabpanel");
+            builder.AddAttribute(37, "aria-labelledby", "tab-" + acc + "-header");
+            builder.AddAttribute(38, "b-06dw5t2hye");
+            builder.OpenElement(39, "div");
+            builder.AddAttribute(40, "class", "tab-content");
+            builder.AddAttribute(41, "b-06dw5t2hye");
+            builder.OpenElement(42, "div");
+            builder.AddAttribute(43, "class", "tab-panel fade show active");
+            builder.AddAttribute(44, "id", "canvas-" + acc + "-header");
+            builder.AddAttribute(45, "role", "tabpanel");
+            builder.AddAttribute(46, "aria-labelledby", "canvas-tab-" + acc + "-header");
+            builder.AddAttribute(47, "b-06dw5t2hye");
+            builder.OpenElement(48, "div");
+            builder.AddAttribute(49, "class", "row");
+            builder.AddAttribute(50, "b-06dw5t2hye");
             // The two branches use different sequence numbers, so toggling full screen makes the
             // diff replace the canvas element rather than patch it. Whatever is drawn on it has to
             // be drawn again.
             if (FullScreen)
             {
-                __builder.OpenElement(51, "div");
-                __builder.AddAttribute(52, "id", map);
-                __builder.AddAttribute(53, "class", "fullScreenCanvas");
-                __builder.AddAttribute(54, "b-06dw5t2hye");
-                __builder.OpenElement(55, "canvas");
-                __builder.AddAttribute(56, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => HandleFullScreen()));
-                __builder.AddAttribute(57, "id", acc.UserData.Username);
-                __builder.AddAttribute(58, "class", "rounded");
-                __builder.AddAttribute(59, "style", "cursor: pointer;");
-                __builder.AddAttribute(60, "b-06dw5t2hye");
-                __builder.CloseElement();
-                __builder.CloseElement();
+                builder.OpenElement(51, "div");
+                builder.AddAttribute(52, "id", map);
+                builder.AddAttribute(53, "class", "fullScreenCanvas");
+                builder.AddAttribute(54, "b-06dw5t2hye");
+                builder.OpenElement(55, "canvas");
+                builder.AddAttribute(56, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => HandleFullScreen()));
+                builder.AddAttribute(57, "id", acc.UserData.Username);
+                builder.AddAttribute(58, "class", "rounded");
+                builder.AddAttribute(59, "style", "cursor: pointer;");
+                builder.AddAttribute(60, "b-06dw5t2hye");
+                builder.CloseElement();
+                builder.CloseElement();
             }
             else
             {
-                __builder.OpenElement(61, "div");
-                __builder.AddAttribute(62, "id", map);
-                __builder.AddAttribute(63, "class", "canvasscale col-md-6");
-                __builder.AddAttribute(64, "style", "max-height: 500px;");
-                __builder.AddAttribute(65, "b-06dw5t2hye");
-                __builder.OpenElement(66, "canvas");
-                __builder.AddAttribute(67, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => HandleFullScreen()));
-                __builder.AddAttribute(68, "id", acc.UserData.Username);
-                __builder.AddAttribute(69, "class", "rounded");
-                __builder.AddAttribute(70, "style", "border: 2px solid #2f2f2f;cursor: pointer;");
-                __builder.AddAttribute(71, "b-06dw5t2hye");
-                __builder.CloseElement();
-                __builder.CloseElement();
+                builder.OpenElement(61, "div");
+                builder.AddAttribute(62, "id", map);
+                builder.AddAttribute(63, "class", "canvasscale col-md-6");
+                builder.AddAttribute(64, "style", "max-height: 500px;");
+                builder.AddAttribute(65, "b-06dw5t2hye");
+                builder.OpenElement(66, "canvas");
+                builder.AddAttribute(67, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => HandleFullScreen()));
+                builder.AddAttribute(68, "id", acc.UserData.Username);
+                builder.AddAttribute(69, "class", "rounded");
+                builder.AddAttribute(70, "style", "border: 2px solid #2f2f2f;cursor: pointer;");
+                builder.AddAttribute(71, "b-06dw5t2hye");
+                builder.CloseElement();
+                builder.CloseElement();
             }
-            __builder.CloseElement();
-            __builder.CloseElement();
-            __builder.CloseElement();
-            __builder.CloseElement();
-            __builder.CloseElement();
-            __builder.CloseElement();
+            builder.CloseElement();
+            builder.CloseElement();
+            builder.CloseElement();
+            builder.CloseElement();
+            builder.CloseElement();
+            builder.CloseElement();
         }
     }
 
